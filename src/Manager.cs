@@ -127,7 +127,7 @@ public class Manager : MonoBehaviour
                 }
                 else
                 {
-                    GetComponent<AndroidExtras>().showAlertDialog("Чтобы открыть кнопку экстренной остановки необходимо посмотреть видео.", "Show", "Cancel");
+                    GetComponent<AndroidExtras>().showAlertDialog("To unlock a new track you need to watch a video.", "Show", "Cancel");
                 }
             }
         }
