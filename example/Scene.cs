@@ -95,7 +95,7 @@ public class Scene
     }
 
     /// <summary>Mouse button 0 pressed at from, dragged over the frames of the duration, released at to.</summary>
-    private void Drag(Vector3 from, Vector3 to, float seconds)
+    public void Drag(Vector3 from, Vector3 to, float seconds)
     {
         int frames = Math.Max(1, (int)Math.Round(seconds * 60));
         for (int i = 0; i <= frames; i++)

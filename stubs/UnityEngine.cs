@@ -240,7 +240,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Component
     {
-        public bool enabled = true;
         internal bool started;
 
         public void StartCoroutine(IEnumerator routine) => Host.Resume(routine);
@@ -262,7 +261,7 @@ namespace UnityEngine
 
     /// <summary>
     /// The frame loop that Unity runs: each frame of 1/60 s starts the behaviours not yet started,
-    /// updates the enabled behaviours of active objects, then resumes the coroutines that are due,
+    /// updates the behaviours of active objects, then resumes the coroutines that are due,
     /// then those that wait for the end of the frame.
     /// </summary>
     public static class Host
@@ -300,7 +299,7 @@ namespace UnityEngine
                 b.started = true;
                 b.Call("Start");
             }
-            foreach (MonoBehaviour b in behaviours.Where(b => b.enabled && b.gameObject.activeInHierarchy).ToList())
+            foreach (MonoBehaviour b in behaviours.Where(b => b.gameObject.activeInHierarchy).ToList())
             {
                 b.Call("Update");
             }

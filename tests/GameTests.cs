@@ -209,34 +209,19 @@ public class GameTests : IDisposable
         Assert.Contains("interstitial YOUR_INTERSTITIAL_AD_UNIT_ID shown", log.ToString());
     }
 
-    private static void Drag(float x1, float y1, float x2, float y2)
-    {
-        Input.mousePosition = new Vector3(x1, y1);
-        Input.mouseDown = true;
-        Host.Frame();
-        for (int i = 0; i < 14; i++)
-        {
-            Input.mouseHeld = true;
-            Host.Frame();
-        }
-        Input.mousePosition = new Vector3(x2, y2);
-        Input.mouseUp = true;
-        Host.Frame();
-    }
-
     [Fact]
     public void SwipeManagerGivesTheLongerAxisForOneFrameAndTapsNoSwipe()
     {
-        Drag(540, 1400, 540, 800);
+        scene.Drag(new Vector3(540, 1400), new Vector3(540, 800), 0.25f);
         Assert.Equal(Swipe.Down, SwipeManager.swipeDirection);
         Assert.Equal(2400f, SwipeManager.swipeSpeed, 0.01f);
         Host.Frame();
         Assert.Equal(Swipe.None, SwipeManager.swipeDirection);
 
-        Drag(540, 1400, 542, 1398);
+        scene.Drag(new Vector3(540, 1400), new Vector3(542, 1398), 0.25f);
         Assert.Equal(Swipe.None, SwipeManager.swipeDirection);
 
-        Drag(100, 1400, 700, 1000);
+        scene.Drag(new Vector3(100, 1400), new Vector3(700, 1000), 0.25f);
         Assert.Equal(Swipe.Right, SwipeManager.swipeDirection);
     }
 
