@@ -671,6 +671,7 @@ public class Manager : MonoBehaviour
         {
             GetComponent<ShareBunch>().ShareTextWithImage("I rode on a skateboard with a speed " + maxSpeed + " km/h in app Skateboard on fingers " + url, tex);
         }
+        Destroy(tex);
 
     }
 

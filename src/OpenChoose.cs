@@ -47,11 +47,14 @@ public class OpenChoose : MonoBehaviour
             }
         };
 
-        // When the placement isn't ready nothing is shown and the callback never runs, so the
-        // caller gets no answer.
+        // When the placement isn't ready nothing is shown and the caller is told it failed.
         if (Advertisement.isReady(rewardPlacementID))
         {
             Advertisement.Show(rewardPlacementID, options);
+        }
+        else
+        {
+            onVideoPlayed(0);
         }
     }
 

@@ -76,6 +76,9 @@ namespace UnityEngine.Advertisements
         private static bool initialized;
         private static ShowOptions playing;
 
+        /// <summary>Set by the host while the rewarded placement is still loading.</summary>
+        public static bool loading;
+
         public static bool isSupported => true;
 
         public static void Initialize(string gameId, bool testMode)
@@ -84,7 +87,7 @@ namespace UnityEngine.Advertisements
             Console.WriteLine("Unity Ads initialised for " + gameId);
         }
 
-        public static bool isReady(string placementId) => initialized;
+        public static bool isReady(string placementId) => initialized && !loading;
 
         public static void Show(string placementId, ShowOptions options)
         {

@@ -117,10 +117,14 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(GameObject obj)
+        /// <summary>A texture holds nothing to release here.</summary>
+        public static void Destroy(Object obj)
         {
-            obj.transform.parent = null;
-            Host.behaviours.RemoveAll(b => b.gameObject == obj);
+            if (obj is GameObject go)
+            {
+                go.transform.parent = null;
+                Host.behaviours.RemoveAll(b => b.gameObject == go);
+            }
         }
 
         /// <summary>There is one scene, so nothing is unloaded.</summary>

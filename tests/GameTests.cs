@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +26,7 @@ public class GameTests : IDisposable
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
         Application.isEditor = false;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Advertisement.loading = false;
         scene = new Scene();
     }
 
@@ -97,6 +99,11 @@ public class GameTests : IDisposable
 
         Play("track 5", "yes", "fail");
         Assert.Contains("Toast: Failed to load the video. Check internet connection", log.ToString());
+
+        Advertisement.loading = true;
+        Play("track 5", "yes");
+        Assert.Contains("Toast: Failed to load the video. Check internet connection", log.ToString());
+        Advertisement.loading = false;
 
         Play("track 5", "no", "watch");
         Assert.DoesNotContain("playing", log.ToString());
