@@ -117,7 +117,7 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>A texture holds nothing to release here.</summary>
+        /// <summary>Takes an object out of the scene and its behaviours out of the frame loop; a texture holds nothing to release here.</summary>
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go)
