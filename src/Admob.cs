@@ -19,13 +19,13 @@ public class Admob : MonoBehaviour {
 
     private void RequestBanner()
     {
-        string appId = 
+        string adUnitId = 
         #if UNITY_IOS
             "YOUR_BANNER_AD_UNIT_ID";
         #else
             "YOUR_BANNER_AD_UNIT_ID";
         #endif
-        BannerView bannerView = new BannerView(appId, AdSize.SmartBanner, AdPosition.Bottom);
+        BannerView bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Bottom);
         AdRequest request = new AdRequest.Builder().AddTestDevice("SIMULATOR").AddTestDevice("YOUR_TEST_DEVICE_ID").Build();
         bannerView.LoadAd(request);
     }
