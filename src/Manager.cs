@@ -683,8 +683,7 @@ public class Manager : MonoBehaviour
         repeatObjects();
         if (startMotion)
         {
-            float time = (0.01f);
-            repeatObjectsWaitC = repeatObjectsWait(time);
+            repeatObjectsWaitC = repeatObjectsWait(waitTime);
             StartCoroutine(repeatObjectsWaitC);
         }
     }
