@@ -554,8 +554,6 @@ public class Manager : MonoBehaviour
         repeatObject = newObject[choose];
         // The prefab's bounds depth along z is the spacing between consecutive tiles.
         float height = repeatObject.GetComponent<SpriteRenderer>().bounds.size.z; //height object
-        float width = repeatObject.GetComponent<SpriteRenderer>().bounds.size.x; //width object
-        float height2 = repeatObject.GetComponent<SpriteRenderer>().bounds.size.y;
 
         Vector3 startPos = new Vector3();
 
@@ -603,7 +601,7 @@ public class Manager : MonoBehaviour
        
             startPos.z += height;
 
-            GameObject go = Instantiate(repeatObject, startPos, rot) as GameObject;
+            GameObject go = Instantiate(repeatObject, startPos, rot);
             go.transform.localScale = new Vector3(1, 1, 1);
             go.transform.parent = gameScreen.transform;
 
